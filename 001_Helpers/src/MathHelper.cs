@@ -23,7 +23,7 @@ namespace Helpers
   /// <summary>
   /// Checks whether the difference between the two specified values is smaller than the Epsilon.
   /// </summary>
-  public static bool DoublesAreEqual(double v1, double v2)
+  public static bool DoublesAreEqual(this double v1, double v2)
   {
    // double.Epsilon is the smallest positive double, so this holds only when the difference is
    // exactly zero. Any NaN argument always gives false.
@@ -125,7 +125,7 @@ namespace Helpers
   /// <summary>
   /// Returns the specified value, but not less that min, and not greater then max.
   /// </summary>
-  public static double Trim_Double(double value, double min, double max)
+  public static double Trim_Double(this double value, double min, double max)
   {
    // Bounds are not reordered here. If min > max, values below min return min and values above it
    // return max.

@@ -145,7 +145,7 @@ namespace SoundValleyLibrary.Player
 
 			if ((soundsSamplesManager.LoadSoundsSamplesSettings(this.soundsPath, false)))
 			{
-				TraceHelper.WriteLine("New sound samples have been found in resorces folder.", TraceHelper.LogDetalizationLevels.Minimal);
+				TraceHelper.WriteLine("New sound samples have been found in resorces folder.", TraceHelper.LogDetalizationLevels.Info);
 			}
 
 			// Requires scenesPath to exist; Directory.GetFiles throws otherwise.
@@ -510,7 +510,7 @@ namespace SoundValleyLibrary.Player
 				}
 				catch (Exception e)
 				{
-					TraceHelper.WriteLine(e.Message, e.ToString(), TraceHelper.LogDetalizationLevels.Detailed);
+					TraceHelper.WriteLine(e.Message, e.ToString(), TraceHelper.LogDetalizationLevels.Warning);
 					// Unreadable files are removed from the list rather than left as broken
 					// entries.
 					ScenesList.RemoveAll(sceneListEntry => (sceneListEntry.SceneShortFilename == Path.GetFileName(sceneFilename)));

@@ -140,7 +140,7 @@ namespace SoundValleyLibrary.Scene
 					{
 						InitializedWithErrors = true;
 						ErrorMessage = e.Message;
-						TraceHelper.WriteLine(e.Message, e.ToString(), TraceHelper.LogDetalizationLevels.Minimal);
+						TraceHelper.WriteLine(e.Message, e.ToString(), TraceHelper.LogDetalizationLevels.Error);
 					}
 				}
 			}

@@ -215,7 +215,7 @@ namespace SoundValleyLibrary.SoundSources
             {
                 _songEventEmitter.Update(deltaTime);
                 TraceHelper.WriteLineIf((_nextTweetIndex < _songEventEmitter.CurrentSetEventIndex),
-                                        "_nextTweetIndex < _songEventEmitter.CurrentSetEventIndex");
+                                        "_nextTweetIndex < _songEventEmitter.CurrentSetEventIndex", TraceHelper.LogDetalizationLevels.Warning);
 
                 // Event indices run 0..n-1 and are -1 in gaps, so this fires once per tweet when
                 // the emitter reaches the prepared index.
@@ -430,7 +430,7 @@ namespace SoundValleyLibrary.SoundSources
                 }
                 catch (Exception e)
                 {
-                    TraceHelper.WriteLine(e.Message, e.ToString());
+                    TraceHelper.WriteLine(e.Message, e.ToString(), TraceHelper.LogDetalizationLevels.Error);
                     res = null;
                 }
             }

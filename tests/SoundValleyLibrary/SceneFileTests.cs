@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using Helpers;
+using SoundValleyLibrary.Scene;
+using SoundValleyLibrary.SoundSources;
+using SoundValleyLibrary.UpdatableValues;
+using Xunit;
+
+namespace SoundValley.Tests.SoundValleyLibrary
+{
+    public class SceneFileTests
+    {
+        [Fact]
+        public void SceneWithMovingSourceRoundTripsAsSingleSceneBase()
+        {
+            var source = new Moving3DSoundSource
+                {
+                    Name = "bird",
+                    BackgroundSoundSampleShortFileName = "wind.ogg",
+                    NumberOfClones = 2,
+                    DeadAreaRadius = -3,
+                    DelayBetweenSongs = 4,
+                    PositionX = new FloatingDoubleValue(-5, 5, 1, 2),
+                    MasterVolume = 0.3
+                };
+            var song = new SongSettingsData { Name = "song", MaxNumberOfTweets = 3 };
+            song.TweetsShortFileNamesList.Add("tweet.ogg");
+            source.SongsList.Add(song);
+
+            var scene = new SingleScene { Name = "Forest", Description = "Birds at dawn", NormalizationVolume = 0.5, MasterVolume = 0.2 };
+            scene.Moving3DSoundSourcesList.Add(source);
+
+            string fileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".scn");
+            SingleSceneBase read;
+            try
+            {
+                SerializeHelper.SerializeToXMLFile<SingleSceneBase>(scene, fileName);
+                read = SerializeHelper.DeserializeFromXMLFile<SingleSceneBase>(fileName);
+            }
+            finally
+            {
+                File.Delete(fileName);
+            }
+
+            Assert.IsType<SingleScene>(read);
+            Assert.Equal("Forest", read.Name);
+            Assert.Equal("Birds at dawn", read.Description);
+            Assert.Equal(0.5, read.NormalizationVolume);
+            Assert.Equal(1.0, read.MasterVolume);
+            Assert.True(read.Enabled);
+
+            var readSource = Assert.IsType<Moving3DSoundSource>(Assert.Single(read.Moving3DSoundSourcesList));
+            Assert.Equal("bird", readSource.Name);
+            Assert.Equal("wind.ogg", readSource.BackgroundSoundSampleShortFileName);
+            Assert.Equal(2, readSource.NumberOfClones);
+            Assert.Equal(0, readSource.DeadAreaRadius);
+            Assert.Equal(4, readSource.DelayBetweenSongs);
+            Assert.Equal(new[] { -5.0, 5.0, 1.0, 2.0 }, new[] { readSource.PositionX.Min, readSource.PositionX.Max, readSource.PositionX.Speed, readSource.PositionX.Value });
+            Assert.Equal(1.0, readSource.MasterVolume);
+            Assert.Equal(1.0, readSource.Volume.Value);
+            SongSettingsData readSong = Assert.Single(readSource.SongsList);
+            Assert.Equal(3, readSong.MaxNumberOfTweets);
+            Assert.Equal(new[] { "tweet.ogg" }, readSong.TweetsShortFileNamesList);
+        }
+
+        [Fact]
+        public void CloneCopiesSettingsButNotTheSongObjects()
+        {
+            var source = new Moving3DSoundSource { Name = "bird", NumberOfClones = 1, DeadAreaRadius = 2, Enabled = false };
+            source.SongsList.Add(new SongSettingsData { Name = "song" });
+
+            var clone = (Moving3DSoundSource)source.Clone();
+
+            Assert.Equal("bird_clone", clone.Name);
+            Assert.Equal(2, clone.DeadAreaRadius);
+            Assert.False(clone.Enabled);
+            Assert.NotSame(source.SongsList[0], clone.SongsList[0]);
+            Assert.NotSame(source.PositionX, clone.PositionX);
+            Assert.Equal("song", clone.SongsList[0].Name);
+        }
+    }
+}
