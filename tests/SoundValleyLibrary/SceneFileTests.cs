@@ -43,21 +43,13 @@ namespace SoundValley.Tests.SoundValleyLibrary
             }
 
             Assert.IsType<SingleScene>(read);
-            Assert.Equal("Forest", read.Name);
-            Assert.Equal("Birds at dawn", read.Description);
-            Assert.Equal(0.5, read.NormalizationVolume);
-            Assert.Equal(1.0, read.MasterVolume);
-            Assert.True(read.Enabled);
+            Assert.Equal(new object[] { "Forest", "Birds at dawn", 0.5, 1.0, true }, new object[] { read.Name, read.Description, read.NormalizationVolume, read.MasterVolume, read.Enabled });
 
             var readSource = Assert.IsType<Moving3DSoundSource>(Assert.Single(read.Moving3DSoundSourcesList));
-            Assert.Equal("bird", readSource.Name);
-            Assert.Equal("wind.ogg", readSource.BackgroundSoundSampleShortFileName);
-            Assert.Equal(2, readSource.NumberOfClones);
-            Assert.Equal(0, readSource.DeadAreaRadius);
-            Assert.Equal(4, readSource.DelayBetweenSongs);
+            Assert.Equal(new object[] { "bird", "wind.ogg", (byte)2, 0.0, 4.0 },
+                         new object[] { readSource.Name, readSource.BackgroundSoundSampleShortFileName, readSource.NumberOfClones, readSource.DeadAreaRadius, readSource.DelayBetweenSongs });
             Assert.Equal(new[] { -5.0, 5.0, 1.0, 2.0 }, new[] { readSource.PositionX.Min, readSource.PositionX.Max, readSource.PositionX.Speed, readSource.PositionX.Value });
-            Assert.Equal(1.0, readSource.MasterVolume);
-            Assert.Equal(1.0, readSource.Volume.Value);
+            Assert.Equal(new[] { 1.0, 1.0 }, new[] { readSource.MasterVolume, readSource.Volume.Value });
             SongSettingsData readSong = Assert.Single(readSource.SongsList);
             Assert.Equal(3, readSong.MaxNumberOfTweets);
             Assert.Equal(new[] { "tweet.ogg" }, readSong.TweetsShortFileNamesList);

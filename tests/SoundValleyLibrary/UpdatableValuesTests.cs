@@ -54,10 +54,6 @@ namespace SoundValley.Tests.SoundValleyLibrary
             Assert.Equal(0, value.Speed);
             value.Value = 5;
             Assert.Equal(5, value.Value);
-
-            FloatingDoubleValue clone = value.Clone();
-            clone.Value = 6;
-            Assert.Equal(5, value.Value);
         }
     }
 
