@@ -63,6 +63,23 @@ namespace SoundValley.Tests.SoundValleyLibrary
         }
 
         [Fact]
+        public void RereadKeepsAnEntryWhoseNameDiffersOnlyInCase()
+        {
+            using (var folders = new SoundFolders())
+            {
+                File.WriteAllBytes(Path.Combine(folders.Sounds, "bird.ogg"), new byte[10]);
+                WriteCatalogue(Path.Combine(folders.Sounds, SoundsSamplesManager.SOUNDS_SAMPLES_SETTINGS_FILENAME),
+                               new SoundSampleData { ShortFileName = "Bird.ogg", FileSize = 10, Duration = 2.5, NormalizationVolume = 0.4 });
+                var manager = new SoundsSamplesManager(SoundFolders.Engine());
+
+                Assert.True(manager.LoadSoundsSamplesSettings(folders.Sounds, true));
+                Assert.False(manager.SoundSamplesList.Find(s => s.ShortFileName == "Bird.ogg").IsNew);
+                Assert.Equal(0.4, manager.GetSoundSampleNormalization("bird.ogg"));
+                Assert.Equal(2.5, manager.GetSoundSampleDuration("bird.ogg"));
+            }
+        }
+
+        [Fact]
         public void FolderWithoutCatalogueStartsEmptyAndBlankPathsAreRejected()
         {
             using (var folders = new SoundFolders())

@@ -119,10 +119,7 @@ namespace SoundValleyLibrary.SoundsSamples
             // Removing sounds, that don't belong to sounds folder anymore
             if (SoundSamplesList != null)
             {
-                // This check compares names case-sensitively, unlike the rest of the class, so an
-                // entry whose case differs from the file on disk is removed here and then added
-                // again below as a new sample.
-                SoundSamplesList.RemoveAll(ss => allSoundFilesInFolder.All(fi => fi.Name != ss.ShortFileName));
+                SoundSamplesList.RemoveAll(ss => allSoundFilesInFolder.All(fi => !fi.Name.Equals(ss.ShortFileName, StringComparison.InvariantCultureIgnoreCase)));
 
                 // Removing outdated sounds too, so they will be reread
                 SoundSamplesList.RemoveAll(ss => allSoundFilesInFolder.Any(fi => fi.Name.Equals(ss.ShortFileName, StringComparison.InvariantCultureIgnoreCase) && fi.Length != ss.FileSize));
