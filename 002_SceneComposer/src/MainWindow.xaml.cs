@@ -4,8 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Timers;
 
-using Helpers.Licensing;
-
 using SceneComposer.SoundCompositionsManagement;
 
 using SoundValley.Misc;

@@ -97,7 +97,7 @@ namespace SoundValley.Tests.Helpers
         }
     }
 
-    public class SerializeHelperTests
+    public class SerializeHelperTests : IDisposable
     {
         public class Sample
         {
@@ -105,50 +105,39 @@ namespace SoundValley.Tests.Helpers
             public List<int> Values { get; set; }
         }
 
+        private readonly string fileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+
+        public void Dispose()
+        {
+            File.Delete(fileName);
+        }
+
         [Fact]
         public void ObjectRoundTripsThroughFileAndStream()
         {
-            string fileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
-            try
-            {
-                SerializeHelper.SerializeToXMLFile(new Sample { Name = "rain", Values = new List<int> { 1, 2 } }, fileName);
-                Sample fromFile = SerializeHelper.DeserializeFromXMLFile<Sample>(fileName);
-                Assert.Equal("rain", fromFile.Name);
-                Assert.Equal(new[] { 1, 2 }, fromFile.Values);
-            }
-            finally
-            {
-                File.Delete(fileName);
-            }
+            SerializeHelper.SerializeToXMLFile(new Sample { Name = "rain", Values = new List<int> { 1, 2 } }, fileName);
+            Sample fromFile = SerializeHelper.DeserializeFromXMLFile<Sample>(fileName);
+            Assert.Equal("rain", fromFile.Name);
+            Assert.Equal(new[] { 1, 2 }, fromFile.Values);
 
-            using (var stream = new MemoryStream())
-            {
-                SerializeHelper.SerializeToXMLStream(new Sample { Name = "wind" }, stream);
-                stream.Position = 0;
-                Assert.Equal("wind", SerializeHelper.DeserializeFromXMLStream<Sample>(stream).Name);
-            }
+            var stream = new MemoryStream();
+            SerializeHelper.SerializeToXMLStream(new Sample { Name = "wind" }, stream);
+            stream.Position = 0;
+            Assert.Equal("wind", SerializeHelper.DeserializeFromXMLStream<Sample>(stream).Name);
         }
 
         [Fact]
         public void BadNamesAndBadContentRaiseTheDocumentedErrors()
         {
-            Assert.Throws<FileNotFoundException>(() => SerializeHelper.DeserializeFromXMLFile<Sample>(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml")));
+            Assert.Throws<FileNotFoundException>(() => SerializeHelper.DeserializeFromXMLFile<Sample>(fileName));
             Assert.Throws<ArgumentException>(() => SerializeHelper.DeserializeFromXMLFile<Sample>("  "));
             Assert.Throws<ArgumentException>(() => SerializeHelper.SerializeToXMLFile(new Sample(), " "));
-            Assert.Throws<InvalidOperationException>(() => SerializeHelper.SerializeToXMLFile(new Sample(), Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "missing", "a.xml")));
+            Assert.Throws<InvalidOperationException>(() => SerializeHelper.SerializeToXMLFile(new Sample(), Path.Combine(fileName, "a.xml")));
 
-            string fileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
-            try
-            {
-                File.WriteAllText(fileName, "<Sample><Name>");
-                Assert.Throws<InvalidOperationException>(() => SerializeHelper.DeserializeFromXMLFile<Sample>(fileName));
-                File.WriteAllText(fileName, "<!DOCTYPE Sample [<!ENTITY e \"x\">]><Sample><Name>&e;</Name></Sample>");
-                Assert.Throws<InvalidOperationException>(() => SerializeHelper.DeserializeFromXMLFile<Sample>(fileName));
-            }
-            finally
-            {
-                File.Delete(fileName);
-            }
+            File.WriteAllText(fileName, "<Sample><Name>");
+            Assert.Throws<InvalidOperationException>(() => SerializeHelper.DeserializeFromXMLFile<Sample>(fileName));
+            File.WriteAllText(fileName, "<!DOCTYPE Sample [<!ENTITY e \"x\">]><Sample><Name>&e;</Name></Sample>");
+            Assert.Throws<InvalidOperationException>(() => SerializeHelper.DeserializeFromXMLFile<Sample>(fileName));
         }
     }
 

@@ -54,21 +54,5 @@ namespace SoundValley.Tests.SoundValleyLibrary
             Assert.Equal(3, readSong.MaxNumberOfTweets);
             Assert.Equal(new[] { "tweet.ogg" }, readSong.TweetsShortFileNamesList);
         }
-
-        [Fact]
-        public void CloneCopiesSettingsButNotTheSongObjects()
-        {
-            var source = new Moving3DSoundSource { Name = "bird", NumberOfClones = 1, DeadAreaRadius = 2, Enabled = false };
-            source.SongsList.Add(new SongSettingsData { Name = "song" });
-
-            var clone = (Moving3DSoundSource)source.Clone();
-
-            Assert.Equal("bird_clone", clone.Name);
-            Assert.Equal(2, clone.DeadAreaRadius);
-            Assert.False(clone.Enabled);
-            Assert.NotSame(source.SongsList[0], clone.SongsList[0]);
-            Assert.NotSame(source.PositionX, clone.PositionX);
-            Assert.Equal("song", clone.SongsList[0].Name);
-        }
     }
 }

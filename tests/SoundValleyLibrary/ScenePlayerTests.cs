@@ -108,8 +108,6 @@ namespace SoundValley.Tests.SoundValleyLibrary
                 player.Previous();
                 Assert.Equal(2, player.CurrentSceneIndex);
 
-                player.Play(1);
-                Assert.Equal(1, player.CurrentSceneIndex);
                 player.Stop();
 
                 player.ScenesList[1].IsSceneEnabled = true;

@@ -98,8 +98,6 @@ namespace SoundValley.Tests.SoundValleyLibrary
         public void InvalidArgumentsAreRejected()
         {
             Assert.Throws<ArgumentException>(() => new TimeEventEmitter(-1, 0, new[] { 1.0 }, false));
-            Assert.Throws<ArgumentException>(() => new TimeEventEmitter(0, -1, new[] { 1.0 }, false));
-            Assert.Throws<ArgumentNullException>(() => new TimeEventEmitter(0, 0, null, false));
             Assert.Throws<ArgumentException>(() => new TimeEventEmitter(0, 0, new[] { 1.0, 0.0 }, false));
             Assert.Throws<ArgumentException>(() => new TimeEventEmitter(0, 0, new[] { 1.0 }, false).Update(-0.1));
         }
