@@ -66,7 +66,7 @@ namespace Un4seen.Bass
                 {
                     return -1;
                 }
-                return (double)pos / (stream.SampleRate * stream.Channels * BYTES_PER_SAMPLE);
+                return stream.ToSeconds(pos);
             }
         }
 
@@ -371,7 +371,7 @@ namespace Un4seen.Bass
 
             public double LengthSeconds
             {
-                get { return (double)LengthBytes / (SampleRate * Channels * BYTES_PER_SAMPLE); }
+                get { return ToSeconds(LengthBytes); }
             }
 
             /// <summary>
@@ -392,6 +392,11 @@ namespace Un4seen.Bass
                     }
                     return Math.Min(seconds, LengthSeconds);
                 }
+            }
+
+            public double ToSeconds(long bytes)
+            {
+                return (double)bytes / (SampleRate * Channels * BYTES_PER_SAMPLE);
             }
         }
     }
