@@ -207,7 +207,9 @@ namespace SoundValleyLibrary.SoundSources
 
                 _nextTweetIndex = 0;
                 // The next tweet's player is created ahead of its event so starting it later does
-                // not wait on loading.
+                // not wait on loading; one left unplayed by the previous song is released first.
+                if (_nextTweetSoundPlayer != null)
+                    _nextTweetSoundPlayer.Dispose();
                 _nextTweetSoundPlayer = InitializeSoundPlayerByTweetNumber(_currentSongTweetsNamesList, _nextTweetIndex, false);
             }
 

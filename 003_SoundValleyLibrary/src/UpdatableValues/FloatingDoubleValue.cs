@@ -186,6 +186,7 @@ namespace SoundValleyLibrary.UpdatableValues
                 {
                     // Setting new value as target one, to not go below NextTargetValue
                     newValue = NextTargetValue;
+                    value = newValue;
 
                     // Getting new target, as we just reached current one
                     NextTargetValue = CalculateNextTargetValue();
@@ -197,6 +198,7 @@ namespace SoundValleyLibrary.UpdatableValues
                 {
                     // Setting new value as target one, to not go over NextTargetValue
                     newValue = NextTargetValue;
+                    value = newValue;
 
                     // Getting new target, as we just reached current one
                     NextTargetValue = CalculateNextTargetValue();

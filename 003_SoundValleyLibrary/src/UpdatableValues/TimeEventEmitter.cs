@@ -92,7 +92,7 @@ namespace SoundValleyLibrary.UpdatableValues
         {
             // Upper bound because the initial wait is a random fraction of DelayBetweenSeries;
             // e.g. delay 5, gap 1, durations 2 and 3 gives 5 + 1 + 5 = 11.
-            get { return DelayBetweenSeries + DelayBetweenEvents*(EventsDurations.Length - 1) + EventsDurations.Sum(); }
+            get { return DelayBetweenSeries + DelayBetweenEvents*Math.Max(EventsDurations.Length - 1, 0) + EventsDurations.Sum(); }
         }
 
         public void Update(Double deltaTime)
