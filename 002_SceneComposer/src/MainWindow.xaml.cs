@@ -42,8 +42,9 @@ namespace SceneComposer
         {
             // Both figures are in kilobytes; for example, 52,428,800 bytes becomes 51200 and is
             // shown as "51,200".
-            long workingSetBytes = Process.GetCurrentProcess().WorkingSet64 / 1024;
-            long privateBytes = Process.GetCurrentProcess().PrivateMemorySize64 / 1024;
+            using var process = Process.GetCurrentProcess();
+            long workingSetBytes = process.WorkingSet64 / 1024;
+            long privateBytes = process.PrivateMemorySize64 / 1024;
             Dispatcher.BeginInvoke((Action) (() =>
                                                  {
                                                      this.Title = String.Format("WS: {0:#,#}; PM: {1:#,#}", workingSetBytes, privateBytes);
