@@ -33,13 +33,9 @@ namespace SoundValley.Misc
         /// </summary>
         public static void CheckAndCreateFolders()
         {
-            foreach (string path in new[] { ApplicationSoundsPath, ApplicationScenesPath })
-            {
-                if (!Directory.Exists(path))
-                {
-                    Directory.CreateDirectory(path);
-                }
-            }
+            // CreateDirectory leaves a folder that already exists as it is.
+            Directory.CreateDirectory(ApplicationSoundsPath);
+            Directory.CreateDirectory(ApplicationScenesPath);
         }
     }
 }
