@@ -38,15 +38,15 @@ namespace SoundValleyLibrary.Player
 		{
 			get
 			{
-				if ((SceneDuration < 0.0d))
+				if (SceneDuration < 0.0d)
 				{
 					// A negative SceneDuration means scenes never end; this sentinel tells the
 					// display there is no time to show.
-					return (-1000000);
+					return -1000000;
 				}
 				else
 				{
-					if ((!DisplayRemainTime))
+					if (!DisplayRemainTime)
 					{
 						return CurrentSceneDuration;
 					}
@@ -54,7 +54,7 @@ namespace SoundValleyLibrary.Player
 					{
 						// Elapsed minus total, so with 30 s played of a 120 s limit this gives
 						// -90.
-						return (CurrentSceneDuration - SceneDuration);
+						return CurrentSceneDuration - SceneDuration;
 					}
 				}
 			}
@@ -63,14 +63,14 @@ namespace SoundValleyLibrary.Player
 		{
 			get
 			{
-				if ((CurrentSceneItem == null))
+				if (CurrentSceneItem == null)
 				{
 					return -1;
 				}
 				else
 				{
 					// SceneNumber is one-based, set by UpdateScenesOrderNumbers.
-					return (CurrentSceneItem.SceneNumber - 1);
+					return CurrentSceneItem.SceneNumber - 1;
 				}
 			}
 		}
@@ -79,14 +79,14 @@ namespace SoundValleyLibrary.Player
 		{
 			get
 			{
-				if ((SceneDuration < 0.0d))
+				if (SceneDuration < 0.0d)
 				{
 					return 0.0d;
 				}
 				else
 				{
 					// For example, 30 s played of 120 s gives 25.
-					return ((CurrentSceneDuration / SceneDuration) * 100.0d);
+					return (CurrentSceneDuration / SceneDuration) * 100.0d;
 				}
 			}
 		}
@@ -99,7 +99,7 @@ namespace SoundValleyLibrary.Player
 			}
 			set
 			{
-				if ((!MathHelper.DoublesAreEqual(value, rolloffFactor)))
+				if (!MathHelper.DoublesAreEqual(value, rolloffFactor))
 				{
 					rolloffFactor = value;
 					// The engine call is deferred to the next Update so it happens on the update
@@ -143,7 +143,7 @@ namespace SoundValleyLibrary.Player
 			this.soundEngineWrapper = soundEngineWrapper;
 			soundsSamplesManager = new SoundsSamplesManager(this.soundEngineWrapper);
 
-			if ((soundsSamplesManager.LoadSoundsSamplesSettings(this.soundsPath, false)))
+			if (soundsSamplesManager.LoadSoundsSamplesSettings(this.soundsPath, false))
 			{
 				TraceHelper.WriteLine("New sound samples have been found in resorces folder.", TraceHelper.LogDetalizationLevels.Info);
 			}
@@ -154,7 +154,7 @@ namespace SoundValleyLibrary.Player
 
 		public override int MoveSceneDown(int sceneIndex)
 		{
-			if ((sceneIndex < (ScenesList.Count - 1)))
+			if (sceneIndex < (ScenesList.Count - 1))
 			{
 				var entry = ScenesList[sceneIndex];
 
@@ -167,13 +167,13 @@ namespace SoundValleyLibrary.Player
 			}
 			else
 			{
-				return (sceneIndex);
+				return sceneIndex;
 			}
 		}
 
 		public override int MoveSceneUp(int sceneIndex)
 		{
-			if ((sceneIndex > 0))
+			if (sceneIndex > 0)
 			{
 				var entry = ScenesList[sceneIndex];
 
@@ -185,16 +185,16 @@ namespace SoundValleyLibrary.Player
 			}
 			else
 			{
-				return (sceneIndex);
+				return sceneIndex;
 			}
 		}
 
 		public override void Next()
 		{
-			if ((ScenesList != null && playOrderList != null && ScenesList.Any() && playOrderList.Any()))
+			if (ScenesList != null && playOrderList != null && ScenesList.Any() && playOrderList.Any())
 			{
 				int playOrderIndex;
-				if ((CurrentSceneItem != null))
+				if (CurrentSceneItem != null)
 				{
 					// Finds the current scene's position in the play order rather than in
 					// ScenesList.
@@ -206,11 +206,11 @@ namespace SoundValleyLibrary.Player
 				}
 
 				// Two passes allow a wrap and reshuffle while still ending if no scene is enabled.
-				for (int i = 0; (i < (playOrderList.Count * 2)); i++)
+				for (int i = 0; i < playOrderList.Count * 2; i++)
 				{
 					playOrderIndex += 1;
 
-					if ((playOrderIndex >= playOrderList.Count))
+					if (playOrderIndex >= playOrderList.Count)
 					{
 						playOrderIndex = 0;
 						// Reaching the end of the order starts a new shuffled round.
@@ -225,7 +225,7 @@ namespace SoundValleyLibrary.Player
 
 				// The loop can finish on a disabled entry when none are enabled; this check keeps
 				// the current scene in that case.
-				if ((ScenesList[playOrderList[playOrderIndex]].IsSceneEnabled))
+				if (ScenesList[playOrderList[playOrderIndex]].IsSceneEnabled)
 				{
 					SetActiveSceneIndex(playOrderList[playOrderIndex]);
 				}
@@ -234,7 +234,7 @@ namespace SoundValleyLibrary.Player
 
 		public override void Play(int sceneIndex)
 		{
-			if ((ScenesList != null && playOrderList != null && ScenesList.Any() && playOrderList.Any()))
+			if (ScenesList != null && playOrderList != null && ScenesList.Any() && playOrderList.Any())
 			{
 				// The index is not checked against enabled state, so a disabled scene can be
 				// played directly.
@@ -244,10 +244,10 @@ namespace SoundValleyLibrary.Player
 
 		public override void Previous()
 		{
-			if ((ScenesList != null && playOrderList != null && ScenesList.Any() && playOrderList.Any()))
+			if (ScenesList != null && playOrderList != null && ScenesList.Any() && playOrderList.Any())
 			{
 				int playOrderIndex;
-				if ((CurrentSceneItem != null))
+				if (CurrentSceneItem != null)
 				{
 					playOrderIndex = playOrderList.IndexOf(CurrentSceneItem.SceneNumber - 1);
 				}
@@ -256,11 +256,11 @@ namespace SoundValleyLibrary.Player
 					playOrderIndex = -1;
 				}
 
-				for (int i = 0; (i < (playOrderList.Count * 2)); i++)
+				for (int i = 0; i < playOrderList.Count * 2; i++)
 				{
 					playOrderIndex -= 1;
 
-					if ((playOrderIndex < 0))
+					if (playOrderIndex < 0)
 					{
 						playOrderIndex = (playOrderList.Count - 1);
 						ShuffleList();
@@ -272,7 +272,7 @@ namespace SoundValleyLibrary.Player
 					}
 				}
 
-				if ((ScenesList[playOrderList[playOrderIndex]].IsSceneEnabled))
+				if (ScenesList[playOrderList[playOrderIndex]].IsSceneEnabled)
 				{
 					SetActiveSceneIndex(playOrderList[playOrderIndex]);
 				}
@@ -287,21 +287,21 @@ namespace SoundValleyLibrary.Player
 
 		public override void Update(double deltaTime)
 		{
-			if ((updateRolloffFactor))
+			if (updateRolloffFactor)
 			{
 				updateRolloffFactor = false;
 				soundEngineWrapper.SetRolloffFactor((float)rolloffFactor);
 			}
 
-			if ((primaryScene != null))
+			if (primaryScene != null)
 			{
 				primaryScene.Mute = Mute;
 				primaryScene.AllowLoudSounds = PlayLoudSounds;
 
 				// With no duration limit the counter stays at zero.
-				if ((SceneDuration > 0.0d))
+				if (SceneDuration > 0.0d)
 				{
-					SetCurrentSceneDuration((CurrentSceneDuration + deltaTime));
+					SetCurrentSceneDuration(CurrentSceneDuration + deltaTime);
 				}
 				else
 				{
@@ -310,23 +310,23 @@ namespace SoundValleyLibrary.Player
 
 				// Volume moves by 0.1 per Update call toward the target, so a new scene fades in
 				// from 0 over about ten updates regardless of deltaTime.
-				if ((!MathHelper.DoublesAreEqual(primaryScene.MasterVolume, MasterVolume)))
+				if (!MathHelper.DoublesAreEqual(primaryScene.MasterVolume, MasterVolume))
 				{
-					if ((primaryScene.MasterVolume < MasterVolume))
+					if (primaryScene.MasterVolume < MasterVolume)
 					{
 						primaryScene.MasterVolume += VOLUME_DELTA;
 
-						if ((primaryScene.MasterVolume > MasterVolume))
+						if (primaryScene.MasterVolume > MasterVolume)
 						{
 							primaryScene.MasterVolume = MasterVolume;
 						}
 					}
 
-					if ((primaryScene.MasterVolume > MasterVolume))
+					if (primaryScene.MasterVolume > MasterVolume)
 					{
 						primaryScene.MasterVolume -= VOLUME_DELTA;
 
-						if ((primaryScene.MasterVolume < MasterVolume))
+						if (primaryScene.MasterVolume < MasterVolume)
 						{
 							primaryScene.MasterVolume = MasterVolume;
 						}
@@ -336,13 +336,13 @@ namespace SoundValleyLibrary.Player
 				primaryScene.Update(deltaTime);
 
 				// Only a non-negative limit triggers automatic advance.
-				if ((CurrentSceneDuration >= SceneDuration && SceneDuration >= 0.0d))
+				if (CurrentSceneDuration >= SceneDuration && SceneDuration >= 0.0d)
 				{
 					Next();
 				}
 			}
 
-			if ((secondaryScene != null))
+			if (secondaryScene != null)
 			{
 				secondaryScene.Mute = Mute;
 				secondaryScene.AllowLoudSounds = PlayLoudSounds;
@@ -353,7 +353,7 @@ namespace SoundValleyLibrary.Player
 
 				secondaryScene.Update(deltaTime);
 
-				if ((secondaryScene.MasterVolume <= 0.0d))
+				if (secondaryScene.MasterVolume <= 0.0d)
 				{
 					secondaryScene.StopPlayingAllSounds();
 					secondaryScene = null;
@@ -368,11 +368,11 @@ namespace SoundValleyLibrary.Player
 
 			updateRolloffFactor = true;
 
-			if ((sceneIndex < 0))
+			if (sceneIndex < 0)
 			{
 				SetPrimaryScene(null);
 
-				if ((CurrentSceneItem != null))
+				if (CurrentSceneItem != null)
 				{
 					CurrentSceneItem.IsActive = false;
 				}
@@ -390,7 +390,7 @@ namespace SoundValleyLibrary.Player
 			{
 				var scenesListItem = ScenesList[sceneIndex];
 
-				if ((scenesListItem.IsActive))
+				if (scenesListItem.IsActive)
 				{
 					// Selecting the scene already playing only restarts its timer instead of
 					// reloading it.
@@ -401,9 +401,9 @@ namespace SoundValleyLibrary.Player
 					string sceneFilename = Path.Combine(scenesPath, scenesListItem.SceneShortFilename);
 
 					// A missing scene file is ignored and the current scene keeps playing.
-					if ((File.Exists(sceneFilename)))
+					if (File.Exists(sceneFilename))
 					{
-						if ((CurrentSceneItem != null))
+						if (CurrentSceneItem != null)
 						{
 							CurrentSceneItem.IsActive = false;
 							OnActiveSceneChanged(CurrentSceneItem);
@@ -417,7 +417,7 @@ namespace SoundValleyLibrary.Player
 
 						CurrentSceneItem = scenesListItem;
 
-						if ((CurrentSceneItem != null))
+						if (CurrentSceneItem != null)
 						{
 							CurrentSceneItem.IsActive = true;
 						}
@@ -439,7 +439,7 @@ namespace SoundValleyLibrary.Player
 
 		private void SetPrimaryScene(SingleSceneBase singleScene)
 		{
-			if ((primaryScene != null))
+			if (primaryScene != null)
 			{
 				// The old primary becomes the fading secondary; any scene already fading is cut
 				// off at once.
@@ -452,7 +452,7 @@ namespace SoundValleyLibrary.Player
 
 		private void SetSecondaryScene(SingleSceneBase singleScene)
 		{
-			if ((secondaryScene != null))
+			if (secondaryScene != null)
 			{
 				secondaryScene.StopPlayingAllSounds();
 			}
@@ -462,7 +462,7 @@ namespace SoundValleyLibrary.Player
 
 		private void ShuffleList()
 		{
-			if ((!ScenesList.Any()))
+			if (!ScenesList.Any())
 			{
 				playOrderList?.Clear();
 				return;
@@ -470,15 +470,15 @@ namespace SoundValleyLibrary.Player
 
 			playOrderList = new List<int>();
 
-			for (int i = 0; (i < ScenesList.Count); i++)
+			for (int i = 0; i < ScenesList.Count; i++)
 			{
 				playOrderList.Add(i);
 			}
 
-			if ((shuffled))
+			if (shuffled)
 			{
 				// Count² random swaps of two positions; 5 scenes get 25 swaps.
-				for (int i = 0; (i < (playOrderList.Count * playOrderList.Count)); i++)
+				for (int i = 0; i < playOrderList.Count * playOrderList.Count; i++)
 				{
 					int index = MathHelper.GetRandomNext_Int(playOrderList.Count);
 					int index2 = MathHelper.GetRandomNext_Int(playOrderList.Count);
@@ -493,7 +493,7 @@ namespace SoundValleyLibrary.Player
 		{
 			var scenesInFolderFilenames = Directory.GetFiles(scenesPath, "*.scn").ToList();
 
-			if ((ScenesList == null))
+			if (ScenesList == null)
 			{
 				ScenesList = new List<ScenePlayerListEntry>();
 			}
@@ -517,11 +517,11 @@ namespace SoundValleyLibrary.Player
 					continue;
 				}
 
-				if ((scene != null))
+				if (scene != null)
 				{
 					ScenePlayerListEntry sceneEntry = ScenesList.Find(listEntry => (listEntry.SceneShortFilename == Path.GetFileName(sceneFilename)));
 
-					if ((sceneEntry != null))
+					if (sceneEntry != null)
 					{
 						sceneEntry.SceneName = scene.Name;
 						sceneEntry.SceneDescription = scene.Description;

@@ -30,7 +30,7 @@ namespace SoundValleyLibrary.Scene
 			}
 			set
 			{
-				if ((allowLoudSounds != value))
+				if (allowLoudSounds != value)
 				{
 					allowLoudSounds = value;
 					ApplyAllowLoudSoundForAllSounds();
@@ -46,7 +46,7 @@ namespace SoundValleyLibrary.Scene
 			}
 			set
 			{
-				if ((!MathHelper.DoublesAreEqual(masterVolume, value)))
+				if (!MathHelper.DoublesAreEqual(masterVolume, value))
 				{
 					// Clamped to 0..1, so the player's fade steps cannot overshoot this range.
 					masterVolume = MathHelper.Trim_Double(value, 0.0, 1.0);
@@ -63,7 +63,7 @@ namespace SoundValleyLibrary.Scene
 			}
 			set
 			{
-				if ((mute != value))
+				if (mute != value)
 				{
 					mute = value;
 					ApplyMuteForAllSounds();
@@ -78,7 +78,7 @@ namespace SoundValleyLibrary.Scene
 			}
 			set
 			{
-				if ((!MathHelper.DoublesAreEqual(normalizationVolume, value)))
+				if (!MathHelper.DoublesAreEqual(normalizationVolume, value))
 				{
 					// Clamped to 0..1; the change reaches sources only when MasterVolume is next
 					// applied.
@@ -103,7 +103,7 @@ namespace SoundValleyLibrary.Scene
 			ExceptionHelper.ThrowIfNull(soundEngineWrapper, "soundEngineWrapper");
 			ExceptionHelper.ThrowIfNull(soundsSamplesManager, "soundsSamplesManager");
 
-			if ((!Enabled))
+			if (!Enabled)
 			{
 				return;
 			}
@@ -112,13 +112,13 @@ namespace SoundValleyLibrary.Scene
 
 			// The count is taken first so clones appended below are not cloned themselves.
 			int count = Moving3DSoundSourcesList.Count;
-			for (int i = 0; (i < count); i++)
+			for (int i = 0; i < count; i++)
 			{
-				if ((Moving3DSoundSourcesList[i].Enabled))
+				if (Moving3DSoundSourcesList[i].Enabled)
 				{
 					byte number = Moving3DSoundSourcesList[i].NumberOfClones;
 
-					for (int j = 0; (j < number); j++)
+					for (int j = 0; j < number; j++)
 					{
 						Moving3DSoundSourcesList.Add(Moving3DSoundSourcesList[i].Clone());
 					}
@@ -127,7 +127,7 @@ namespace SoundValleyLibrary.Scene
 
 			foreach (Moving3DSoundSourceBase sound in Moving3DSoundSourcesList)
 			{
-				if ((sound.Enabled))
+				if (sound.Enabled)
 				{
 					try
 					{
@@ -150,14 +150,14 @@ namespace SoundValleyLibrary.Scene
 
 		public override void StopPlayingAllSounds()
 		{
-			if ((!IsInitialized))
+			if (!IsInitialized)
 			{
 				return;
 			}
 
 			foreach (Moving3DSoundSourceBase soundSource in Moving3DSoundSourcesList)
 			{
-				if ((soundSource.IsInitialized))
+				if (soundSource.IsInitialized)
 				{
 					soundSource.StopPlayingAllSounds();
 				}
@@ -169,12 +169,12 @@ namespace SoundValleyLibrary.Scene
 
 		public override void Update(double deltaTime)
 		{
-			if ((!IsInitialized || !Enabled))
+			if (!IsInitialized || !Enabled)
 			{
 				return;
 			}
 
-			if ((Moving3DSoundSourcesList != null))
+			if (Moving3DSoundSourcesList != null)
 			{
 				foreach (Moving3DSoundSourceBase moving3DSoundSource in Moving3DSoundSourcesList)
 				{
