@@ -17,7 +17,7 @@ namespace Helpers
   {
    // Inherits the exact-zero rule of DoublesAreEqual, so a tiny value such as 1e-300 is not
    // treated as zero.
-   return DoublesAreEqual(value, (double)0);
+   return DoublesAreEqual(value, 0);
   }
 
   /// <summary>
