@@ -96,7 +96,7 @@ namespace SoundValleyLibrary.SoundSources
             var songSettingsList = new List<SongSettingsData>();
             SongsList.ForEach(t => songSettingsList.Add(t.Clone()));
 
-            var cloneSoundSource = new Moving3DSoundSource
+            return new Moving3DSoundSource
                 {
                     Name = Name + "_clone",
                     NumberOfClones = NumberOfClones,
@@ -111,8 +111,6 @@ namespace SoundValleyLibrary.SoundSources
                     SongsList = songSettingsList,
                     DeadAreaRadius = _deadAreaRadius
                 };
-
-            return cloneSoundSource;
         }
 
         public override void Initialize(SoundEngineWrapperBase soundEngineWrapper, SoundsSamplesManagerBase soundsSamplesManager)
@@ -199,10 +197,10 @@ namespace SoundValleyLibrary.SoundSources
                 _currentSongSettingsData = GetRandomSongSettings();
                 _currentSongTweetsNamesList = GetRandomTweetsNamesList(_currentSongSettingsData);
 
-                var diList = GetTweetsDurations(_currentSongTweetsNamesList);
+                var tweetsDurationsList = GetTweetsDurations(_currentSongTweetsNamesList);
 
                 _songEventEmitter = _currentSongSettingsData != null
-                                        ? InitializeSongEventEmitter(diList, _currentSongSettingsData.DelayBetweenTweets)
+                                        ? InitializeSongEventEmitter(tweetsDurationsList, _currentSongSettingsData.DelayBetweenTweets)
                                         : null;
 
                 _nextTweetIndex = 0;
@@ -407,28 +405,28 @@ namespace SoundValleyLibrary.SoundSources
             return res;
         }
 
-        private TimeEventEmitter InitializeSongEventEmitter(List<Double> tweetsDurationsList, Double delayBetweenSongs)
+        private TimeEventEmitter InitializeSongEventEmitter(List<Double> tweetsDurationsList, Double delayBetweenTweets)
         {
             // Uses the source's DelayBetweenSongs as the pre-series delay and the song's tweet
             // delay between events; the series is not recurrent so a new song is chosen each time.
             return tweetsDurationsList != null
-                       ? new TimeEventEmitter(DelayBetweenSongs, delayBetweenSongs, tweetsDurationsList.ToArray(), false)
+                       ? new TimeEventEmitter(DelayBetweenSongs, delayBetweenTweets, tweetsDurationsList.ToArray(), false)
                        : null;
         }
 
-        private ISoundPlayer InitializeSoundPlayerByFileName(String tweetShortFileName, Boolean looped = false)
+        private ISoundPlayer InitializeSoundPlayerByFileName(String soundShortFileName, Boolean looped = false)
         {
             ISoundPlayer res = null;
 
             // A missing file yields a null player, which all callers tolerate.
-            var fileName = System.IO.Path.Combine(SoundsSamplesManager.SoundsPath, tweetShortFileName);
+            var fileName = System.IO.Path.Combine(SoundsSamplesManager.SoundsPath, soundShortFileName);
 
             if (System.IO.File.Exists(fileName))
             {
                 try
                 {
                     res = new SoundPlayer();
-                    res.Initialize(SoundEngine, System.IO.Path.Combine(SoundsSamplesManager.SoundsPath, tweetShortFileName), looped);
+                    res.Initialize(SoundEngine, fileName, looped);
                 }
                 catch (Exception e)
                 {

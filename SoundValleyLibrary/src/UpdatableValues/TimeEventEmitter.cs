@@ -152,8 +152,7 @@ namespace SoundValleyLibrary.UpdatableValues
             curTime += MathHelper.GetRandomNext_Double()*DelayBetweenSeries;
             _eventsTimesList.Add(curTime);
 
-            var evL = EventsDurations.Length;
-            for (var i = 0; i < evL; i++)
+            for (var i = 0; i < EventsDurations.Length; i++)
             {
                 curTime += EventsDurations[i];
                 _eventsTimesList.Add(curTime);
@@ -163,7 +162,7 @@ namespace SoundValleyLibrary.UpdatableValues
             }
 
             // Drops the trailing gap so the series ends right after the last event.
-            if (evL > 0)
+            if (EventsDurations.Length > 0)
                 _eventsTimesList.RemoveAt(_eventsTimesList.Count - 1);
         }
 
