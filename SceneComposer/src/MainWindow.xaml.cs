@@ -43,11 +43,11 @@ namespace SceneComposer
             // Both figures are in kilobytes; for example, 52,428,800 bytes becomes 51200 and is
             // shown as "51,200".
             using var process = Process.GetCurrentProcess();
-            long workingSetBytes = process.WorkingSet64 / 1024;
-            long privateBytes = process.PrivateMemorySize64 / 1024;
+            long workingSetKilobytes = process.WorkingSet64 / 1024;
+            long privateKilobytes = process.PrivateMemorySize64 / 1024;
             Dispatcher.BeginInvoke((Action) (() =>
                                                  {
-                                                     this.Title = String.Format("WS: {0:#,#}; PM: {1:#,#}", workingSetBytes, privateBytes);
+                                                     this.Title = String.Format("WS: {0:#,#}; PM: {1:#,#}", workingSetKilobytes, privateKilobytes);
                                                  }));
         }
     }
